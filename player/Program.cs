@@ -1,0 +1,88 @@
+// The start: does the host's part that Unity's player would do. It builds the first scene, reads
+// one command a line (a key name, "hold KEY SECONDS", "wait SECONDS", "show"), runs the frames and
+// prints the screen as text.
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class Player
+{
+    public static void Main()
+    {
+        var player = new Player();
+        player.Start();
+        string line;
+        while (!Engine.quitRequested && (line = Console.ReadLine()) != null)
+            Console.Write(player.Command(line));
+    }
+
+    public void Start()
+    {
+        Scenes.Register();
+        Engine.LoadScene(Scenes.Splash);
+    }
+
+    /// <summary>Runs one command and returns what it prints.</summary>
+    public string Command(string line)
+    {
+        string[] words = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+        if (words.Length == 0) return "";
+        switch (words[0])
+        {
+            case "show":
+                return Show();
+            case "wait":
+                Run(Seconds(words[1]));
+                return "";
+            case "hold":
+                Engine.SetKey(Key(words[1]), true);
+                Run(Seconds(words[2]));
+                Engine.SetKey(Key(words[1]), false);
+                Run(Engine.Step);
+                return "";
+            default:
+                Engine.SetKey(Key(words[0]), true);
+                Run(Engine.Step);
+                Engine.SetKey(Key(words[0]), false);
+                Run(Engine.Step);
+                return "";
+        }
+    }
+
+    static float Seconds(string text) => float.Parse(text, CultureInfo.InvariantCulture);
+    static KeyCode Key(string name) => (KeyCode)Enum.Parse(typeof(KeyCode), name, true);
+
+    static void Run(float seconds)
+    {
+        for (int i = 0; i < Math.Max(1, (int)Math.Round(seconds / Engine.Step)) && !Engine.quitRequested; i++)
+            Engine.Frame();
+    }
+
+    /// <summary>The scene's name, then each active text, image, animator and playing sound, by object path.</summary>
+    public static string Show()
+    {
+        var screen = new StringBuilder("scene " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name + "\n");
+        foreach (var root in Engine.Roots) Describe(root.transform, root.name, screen);
+        return screen.ToString();
+    }
+
+    static void Describe(Transform t, string path, StringBuilder screen)
+    {
+        if (!t.gameObject.activeInHierarchy) return;
+        foreach (var c in t.GetComponents<Component>())
+        {
+            if (c is Text text && text.enabled)
+                screen.Append(path + ": \"" + text.text + "\"" + (text.color.Equals(Color.white) ? "" : " " + text.color) + "\n");
+            else if (c is Image image && image.enabled)
+                screen.Append(path + ": image " + (image.sprite == null ? "none" : image.sprite.name) + (image.fillAmount < 1 ? " fill " + image.fillAmount.ToString("0.00", CultureInfo.InvariantCulture) : "") + "\n");
+            else if (c is Animator animator && animator.enabled && (animator.bools.Any(b => b.Value) || animator.lastTrigger != null))
+                screen.Append(path + ": animator" + string.Concat(animator.bools.Where(b => b.Value).Select(b => " " + b.Key)) + (animator.lastTrigger == null ? "" : " trigger " + animator.lastTrigger) + "\n");
+            else if (c is AudioSource source && source.isPlaying)
+                screen.Append(path + ": sound " + source.clip.name + " volume " + source.volume.ToString("0.###", CultureInfo.InvariantCulture) + (source.mute ? " muted" : "") + "\n");
+        }
+        foreach (Transform child in t) Describe(child, path + "/" + child.gameObject.name, screen);
+    }
+}

@@ -83,6 +83,8 @@ public class Player
             else if (c is AudioSource source && source.isPlaying)
                 screen.Append(path + ": sound " + source.clip.name + " volume " + source.volume.ToString("0.###", CultureInfo.InvariantCulture) + (source.mute ? " muted" : "") + "\n");
         }
-        foreach (Transform child in t) Describe(child, path + "/" + child.gameObject.name, screen);
+        // Siblings of the same name (clones) are told apart by their index.
+        foreach (Transform child in t)
+            Describe(child, path + "/" + child.gameObject.name + (t.Cast<Transform>().Count(c => c.gameObject.name == child.gameObject.name) > 1 ? "[" + child.GetSiblingIndex() + "]" : ""), screen);
     }
 }

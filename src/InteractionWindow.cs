@@ -7,12 +7,11 @@ public class InteractionWindow : MonoBehaviour
     [SerializeField] private Image m_assignedKeyIcon;
 
     /// <summary>
-    /// Reads the "interact" entry of the game map, which SetupKeys puts only in the menu map, so
-    /// this lookup depends on that entry existing there.
+    /// Reads the "interact" entry of the menu map, where SetupKeys keeps it.
     /// </summary>
     private void OnEnable()
     {
-        string keyName = ApplicationManager.data.inputListGame["interact"].Value.ToString();
+        string keyName = ApplicationManager.data.inputListMenu["interact"].Value.ToString();
 
         if (ApplicationManager.InputIconExists(keyName))
         {

@@ -174,7 +174,9 @@ public class OptionsMenu : BaseMenu
                 ApplicationManager.data.inputListGame["trigger3"].Value = newInputListGame["trigger3"];
                 ApplicationManager.data.inputListGame["trigger4"].Value = newInputListGame["trigger4"];
 
-
+                // Changing a key's Value runs no setter, so the record is marked changed by
+                // assigning it to itself, as LoadSettings does.
+                ApplicationManager.data.inputListMenu = ApplicationManager.data.inputListMenu;
             }
 
             ApplicationManager.SaveData();

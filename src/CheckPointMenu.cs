@@ -38,9 +38,9 @@ public class CheckPointMenu : BaseMenu
 
     public override void OnEnable()
     {
-        // Invoked without a null check, so at least one subscriber must exist before this menu is
-        // enabled.
-        onCheckpointMenu();
+        // Raised through CheckpointConstruction's event, which GameManager subscribes to; invoked
+        // without a null check, so a subscriber must exist before this menu is enabled.
+        CheckpointConstruction.onCheckpointMenu();
         base.OnEnable();
     }
 
@@ -87,9 +87,9 @@ public class CheckPointMenu : BaseMenu
 
     public void ExitMenu()
     {
-        // Subscribers are notified before the menu deactivates itself; the call throws if nobody
-        // subscribed.
-        onLaunchNewGUN();
+        // Subscribers of CheckpointConstruction's event are notified before the menu deactivates
+        // itself; the call throws if nobody subscribed.
+        CheckpointConstruction.onLaunchNewGUN();
         gameObject.SetActive(false);
     }
     void SelectBuildOption() {

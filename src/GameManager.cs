@@ -233,6 +233,7 @@ public class GameManager : MonoBehaviour
 	public void Restart ()
 	{
 		ChangeGameState(GameState.CONSTRUCTION);
+		onRestart?.Invoke();
 
 		m_targetDestroyed = 0;
 
@@ -280,6 +281,7 @@ public class GameManager : MonoBehaviour
 	public void RestartWithSameCluster ()
 	{
 		ChangeGameState(GameState.CONSTRUCTION);
+		onRestart?.Invoke();
 
 		m_targetDestroyed = 0;
 

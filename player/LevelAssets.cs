@@ -1,6 +1,7 @@
 // The level assets of GameAssets: the core, structure and gun blocs with their bullets, the
 // explosion, and two worlds of two levels (blank placeholder art). Layers: 9 bullets, 11 the
-// machine's centre, 12 rooms, 15 the machine's door trigger, 20 hook chains, 24 the machine.
+// machine's centre, 12 rooms, 15 the machine's door trigger, 20 hook chains, 24 the machine, and
+// 2 (as in Unity, ignored by raycasts) for the switch and the sign.
 using UnityEngine;
 using UnityEngine.Rendering.PostProcessing;
 using UnityEngine.UI;
@@ -12,7 +13,7 @@ public static partial class Scenes
     /// <summary>The project's layer collision settings: bullets pass through rooms, the machine's helpers, chains and each other.</summary>
     static void LayerSettings()
     {
-        foreach (int layer in new[] { BulletLayer, 11, 12, 15, 20 }) Physics.IgnoreLayerCollision(BulletLayer, layer);
+        foreach (int layer in new[] { BulletLayer, 2, 11, 12, 15, 20 }) Physics.IgnoreLayerCollision(BulletLayer, layer);
     }
 
     static GameObject Explosion(string name)
@@ -104,7 +105,9 @@ public static partial class Scenes
         var bullet = Bullet("Bullet", 2, 1, explosion);
         var laser = Gun("Laser", null, 0, 0.01f, 0.05f);
         Set(laser.GetComponent<GunBloc>(), "m_isLaser", true);
-        Set(laser.GetComponent<GunBloc>(), "m_laserOrigin", Obj("LaserOrigin", laser.transform).transform);
+        var origin = Obj("LaserOrigin", laser.transform).transform;
+        origin.localPosition = new Vector3(0, -0.5f, 0);
+        Set(laser.GetComponent<GunBloc>(), "m_laserOrigin", origin);
         var beam = Obj("AllLaserEffect", laser.transform, false);
         Set(laser.GetComponent<GunBloc>(), "m_allLaserEffect", beam);
         var mesh = Obj("LaserMesh", beam.transform);
@@ -167,7 +170,7 @@ public static partial class Scenes
     static void BuildWorlds()
     {
         BuildBlocs();
-        // Levels: the machine starts around the origin and falls; a down-firing gun under the core hits what is below.
+        // Levels: the machine starts around the origin (grid column 3 is x 0, column 6 is x -3) and falls.
         var levels = new[]
         {
             new GameAssets.Level { name = "First fall", firstMission = GameAssets.missionType.GOTO,
@@ -176,15 +179,15 @@ public static partial class Scenes
                 {
                     Room(level, "Room", new Vector3(0, -6, 0), new Vector2(4, 4), false);
                     Box("Wall", level, new Vector3(0, -6, 0), new Vector3(40, 1, 10));
-                    Box("FinishLine", level, new Vector3(0, -14, 0), new Vector3(40, 2, 10)).AddComponent<FinishLine>();
+                    Box("FinishLine", level, new Vector3(0, -20, 0), new Vector3(40, 2, 10)).AddComponent<FinishLine>();
                 }) },
             new GameAssets.Level { name = "Targets", firstMission = GameAssets.missionType.KILL, mainMissiontargetNumber = 2,
                 secondaryMission = GameAssets.secondaryMissionType.ONLYWITH, bonusMissionBloc = assets.gunBlocs[0].bloc,
                 prefab = LevelPrefab("Level1-2", level =>
                 {
                     Room(level, "Room", new Vector3(0, -6, 0), new Vector2(4, 4), false);
-                    TargetAt(level, "Target1", new Vector3(0, -5, 0));
-                    TargetAt(level, "Target2", new Vector3(0, -8, 0));
+                    TargetAt(level, "Target1", new Vector3(0, 5, 0));
+                    TargetAt(level, "Target2", new Vector3(0, 8, 0));
                 }) },
             new GameAssets.Level { name = "The switch", firstMission = GameAssets.missionType.GOTO,
                 secondaryMission = GameAssets.secondaryMissionType.ONETRIGGER, bonusMissionBloc = assets.gunBlocs[4].bloc,
@@ -194,7 +197,7 @@ public static partial class Scenes
                     Room(level, "Shaft", new Vector3(0, -22, 0), new Vector2(3, 2), false);
                     var door = Box("Door", level, new Vector3(5, -10, 0), Vector3.one).AddComponent<ObjectToActivate>();
                     Set(door, "m_animator", door.gameObject.AddComponent<Animator>());
-                    var button = Box("Switch", level, new Vector3(0, -3, 0), new Vector3(3, 1, 10)).AddComponent<BlocSwitch>();
+                    var button = Box("Switch", level, new Vector3(0, -3, 0), new Vector3(3, 1, 10), 2).AddComponent<BlocSwitch>();
                     Set(button, "m_objectToActivate", door);
                     Set(button, "m_animator", button.gameObject.AddComponent<Animator>());
                     var crate = Obj("Crate", level);
@@ -202,7 +205,7 @@ public static partial class Scenes
                     destructible.tag = "Destructible";
                     Set(destructible.AddComponent<Destructible>(), "m_healthPoints", 2);
                     Set(destructible.GetComponent<Destructible>(), "m_animator", destructible.AddComponent<Animator>());
-                    var sign = Box("Sign", level, new Vector3(0, -10, 0), new Vector3(6, 2, 10)).AddComponent<Interactable>();
+                    var sign = Box("Sign", level, new Vector3(0, -10, 0), new Vector3(6, 2, 10), 2).AddComponent<Interactable>();
                     Set(sign, "m_name", "Old sign");
                     Set(sign, "m_description", "Keep falling");
                     Box("FinishLine", level, new Vector3(0, -25, 0), new Vector3(40, 2, 10)).AddComponent<FinishLine>();
@@ -212,8 +215,8 @@ public static partial class Scenes
                 prefab = LevelPrefab("Level2-2", level =>
                 {
                     Room(level, "Room", new Vector3(0, -6, 0), new Vector2(4, 4), false);
-                    TargetAt(level, "Target1", new Vector3(0, -5, 0));
-                    TargetAt(level, "Target2", new Vector3(0, -9, 0));
+                    TargetAt(level, "Target1", new Vector3(-3, -5, 0));
+                    TargetAt(level, "Target2", new Vector3(-3, -9, 0));
                 }) },
         };
 

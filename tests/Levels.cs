@@ -53,7 +53,8 @@ public static class Levels
     {
         while (Cursor.x < 7) game.Do("RightArrow");
         game.Do("wait 0.1");
-        if (row == 1) game.Do("DownArrow");
+        var menu = Find<BlocSelectionMenu>();
+        if ((menu.currentMenu == menu.menuList[1]) != (row == 1)) game.Do("DownArrow");
         // Left moves on to the next bloc of a row.
         for (int i = 0; i < index; i++) game.Do("LeftArrow");
         game.Do("Space", "wait 0.1");

@@ -26,7 +26,8 @@ namespace UnityEngine
     {
         [NonSerialized] internal bool destroyed;
 
-        public string name { get; set; } = "";
+        [NonSerialized] string objectName = "";
+        public virtual string name { get => objectName; set => objectName = value; }
 
         public static implicit operator bool(Object o) => !(o == null);
 
@@ -257,6 +258,7 @@ namespace UnityEngine
         [NonSerialized] GameObject owner;
         public GameObject gameObject { get => owner; internal set => owner = value; }
         public Transform transform => owner.transform;
+        public override string name { get => owner.name; set => owner.name = value; }
         public string tag { get => owner.tag; set => owner.tag = value; }
         public bool CompareTag(string t) => owner.CompareTag(t);
         public T GetComponent<T>() => owner.GetComponent<T>();

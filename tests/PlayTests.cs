@@ -1,0 +1,156 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class PlayTests
+{
+    /// <summary>Builds on the grid: each bloc is (x, y, gun index or -1 for a block, quarter turns, trigger key or null).</summary>
+    static Session Launch(int world, int level, params (int x, int y, int gun, int turns, string key)[] blocs)
+    {
+        var game = Levels.AtGrid(world, level);
+        int turns = 0;
+        foreach (var bloc in blocs)
+        {
+            if (bloc.gun >= 0) Levels.Pick(game, 1, bloc.gun);
+            else Levels.Pick(game, 0, 0);
+            for (; turns % 4 != bloc.turns; turns++) game.Do("C");
+            Levels.PlaceAt(game, bloc.x, bloc.y);
+            if (bloc.key != null) game.Do(bloc.key);
+        }
+        game.Do("Return", "wait 0.1", "Space", "wait 0.6");
+        Assert.Equal(GameManager.GameState.PLAY, GameManager.currentGameState);
+        return game;
+    }
+
+    static GameObject[] Bullets => GameObject.FindGameObjectsWithTag("Bullet");
+    static GunBloc Gun(int index) => GameManager.GUN.GetComponentsInChildren<GunBloc>()[index];
+    static T Field<T>(object target, string name) =>
+        (T)target.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(target);
+
+    [Fact]
+    public void ValidateDropsTheMachineAndTheCameraFollowsIt()
+    {
+        var game = Levels.AtGrid(0, 1);
+        Levels.PlaceAt(game, 3, 3);
+        game.Do("Return", "wait 0.1", "Space", "wait 0.6");
+        string screen = game.Do();
+        Assert.Contains("Canvas/InGameUI/HeatState: \"Cool\"", screen);
+        Assert.Contains("Canvas/InGameUI/Targets/Count: \"2x\"", screen);
+        Assert.DoesNotContain("Canvas/Construction", screen);
+        var core = GameManager.GUN.transform.GetChild(0);
+        Assert.True(core.GetComponent<Rigidbody>().useGravity);
+        Assert.True(core.position.y < -1);
+
+        game.Do("wait 0.5");
+        var camera = Levels.Find<InGameCamera>().transform.position;
+        Assert.Equal("Room", GameManager.currentRoom.name);
+        Assert.True(camera.y < -1 && Mathf.Abs(camera.y - core.position.y) < 3, "camera at " + camera + ", core at " + core.position);
+    }
+
+    [Fact]
+    public void ATriggerKeyFiresTheGunsAssignedToItOrToAll()
+    {
+        // Two guns firing up, so the targets below stay: one on "All", one on E.
+        var game = Launch(1, 1, (3, 1, 0, 2, null), (2, 2, 0, 2, "E"));
+        Vector3 velocity = GameManager.GUN.transform.GetChild(0).GetComponent<Rigidbody>().velocity;
+        game.Do("Z");
+        Assert.Single(Bullets);
+        Assert.Same(Gun(0).gameObject, Bullets[0].GetComponent<DefaultBullet>().ownGun);
+        Assert.True(Bullets[0].transform.position.y > Gun(0).transform.position.y + 0.5f);
+        Assert.True(GameManager.GUN.transform.GetChild(0).GetComponent<Rigidbody>().velocity.y < velocity.y - 0.5f);
+        Assert.Contains("HeatGauge: image gauge fill 0.2", game.Do());
+
+        game.Do("wait 0.3", "E");
+        Assert.Equal(3, Bullets.Length);
+        Assert.Equal(2, Bullets.Count(b => b.GetComponent<DefaultBullet>().ownGun == Gun(0).gameObject));
+    }
+
+    [Fact]
+    public void HeatTurnsHotThenOverheatsStopsTheGunsAndCoolsDown()
+    {
+        var game = Launch(1, 1, (3, 1, 0, 2, null));
+        Assert.Contains("HeatState: \"Hot\"", game.Do("hold Z 0.45"));
+        game.Do("hold Z 0.4");
+        Assert.True(GameManager.overHeat);
+        string screen = game.Do();
+        Assert.Contains("HeatState: \"Overheating\" (1, 0, 0)", screen);
+        Assert.Contains("InGameUI/Overheat: image overheat", screen);
+
+        var fired = Bullets.ToList();
+        game.Do("hold Z 0.5");
+        Assert.All(Bullets, b => Assert.Contains(b, fired));
+        screen = game.Do("wait 1.5");
+        Assert.Contains("HeatState: \"Cool\"", screen);
+        Assert.False(GameManager.overHeat);
+        game.Do("Z");
+        Assert.Contains(Bullets, b => !fired.Contains(b));
+    }
+
+    [Fact]
+    public void TheGatlingLoopsItsSoundWhileHeld()
+    {
+        var game = Launch(1, 1, (3, 1, 1, 2, null));
+        Engine.SetKey(KeyCode.Z, true);
+        Assert.Contains("sound GatlingShot volume 0.1", game.Do("wait 0.1"));
+        Assert.Contains("sound GatlingShot volume 0.1", game.Do("wait 1"));
+        Assert.True(Bullets.Length > 5);
+        Engine.SetKey(KeyCode.Z, false);
+        Assert.DoesNotContain("GatlingShot", game.Do("wait 1"));
+    }
+
+    [Fact]
+    public void TheLaserSizesItsBeamToTheWallAndWearsDownWhatItStaysIn()
+    {
+        var game = Launch(0, 0, (3, 3, 2, 0, null));
+        Engine.SetKey(KeyCode.Z, true);
+        game.Do("wait 0.1");
+        var laser = Gun(0);
+        var origin = Field<Transform>(laser, "m_laserOrigin").position;
+        var beam = Field<GameObject>(laser, "m_laserMesh").transform;
+        Assert.True(beam.gameObject.activeInHierarchy);
+        Assert.Equal((origin.y + 5.5f) / 2, beam.localScale.y, 1);
+        Engine.SetKey(KeyCode.Z, false);
+
+        game = Launch(1, 0, (3, 3, 2, 0, null));
+        var crate = Levels.Find<Destructible>();
+        Engine.SetKey(KeyCode.Z, true);
+        game.Do("wait 0.5");
+        Assert.True(Field<int>(crate, "m_healthPoints") <= 0);
+        Assert.Equal("Die", crate.GetComponent<Animator>().lastTrigger);
+        Assert.Null(crate.GetComponent<BoxCollider>());
+    }
+
+    [Fact]
+    public void TheHookLatchesBuildsItsChainAndLetsGoOnTheNextPressOrOnOverheat()
+    {
+        var game = Launch(0, 0, (3, 3, 3, 0, null));
+        game.Do("Z", "wait 0.3");
+        var hook = Bullets.Single().GetComponent<DefaultBullet>();
+        Assert.True(hook.hookBlocList.Count >= 3);
+        Assert.All(hook.hookBlocList, link => Assert.Equal(20, link.gameObject.layer));
+        var links = hook.hookBlocList.ToList();
+
+        game.Do("Z", "wait 0.1");
+        Assert.Empty(Bullets);
+        Assert.All(links, link => Assert.True(link == null));
+
+        game = Launch(0, 0, (3, 3, 3, 0, "Z"), (2, 3, 0, 0, "E"));
+        game.Do("Z", "wait 0.3");
+        Assert.True(Bullets.Single().GetComponent<DefaultBullet>().hookBlocList.Count >= 3);
+        game.Do("hold E 1.2");
+        Assert.True(GameManager.overHeat);
+        Assert.DoesNotContain(Bullets, b => b.GetComponent<DefaultBullet>().ownGun == Gun(0).gameObject);
+    }
+
+    [Fact]
+    public void TheGrenadeDetonatesOnContactAndItsExplosionGoes()
+    {
+        var game = Launch(0, 0, (3, 3, 4, 0, null));
+        game.Do("Z", "wait 0.25");
+        Assert.Empty(Bullets);
+        Assert.Contains(Engine.Roots, r => r.name == "Explosion(Clone)");
+        game.Do("wait 0.6");
+        Assert.DoesNotContain(Engine.Roots, r => r.name == "Explosion(Clone)");
+    }
+}

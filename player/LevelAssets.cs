@@ -10,10 +10,11 @@ public static partial class Scenes
 {
     const int BulletLayer = 9;
 
-    /// <summary>The project's layer collision settings: bullets pass through rooms, the machine's helpers, chains and each other.</summary>
+    /// <summary>The project's layer collision settings: bullets pass through rooms, the switch and sign, the machine's helpers, chains and each other; rooms do not press the switch.</summary>
     static void LayerSettings()
     {
         foreach (int layer in new[] { BulletLayer, 2, 11, 12, 15, 20 }) Physics.IgnoreLayerCollision(BulletLayer, layer);
+        Physics.IgnoreLayerCollision(2, 12);
     }
 
     static GameObject Explosion(string name)

@@ -248,7 +248,7 @@ namespace UnityEngine
             Each("LateUpdate");
 
             foreach (var item in destroyQueue.ToList())
-                if (Time.time >= item.Value - 1e-5f || item.Value <= Time.time)
+                if (item.Value <= Time.time + 1e-5f)
                 {
                     destroyQueue.Remove(item);
                     DestroyNow(item.Key);

@@ -30,6 +30,9 @@ public class Player
     {
         string[] words = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
         if (words.Length == 0) return "";
+        bool timed = words[0] == "wait" || words[0] == "hold";
+        if (words[0] != "show" && (words.Length < (words[0] == "hold" ? 3 : timed ? 2 : 1) || (words[0] != "wait" && !Enum.IsDefined(typeof(KeyCode), words[timed ? 1 : 0]))))
+            return "unknown key or command: " + line + "\n";
         switch (words[0])
         {
             case "show":
@@ -53,7 +56,7 @@ public class Player
     }
 
     static float Seconds(string text) => float.Parse(text, CultureInfo.InvariantCulture);
-    static KeyCode Key(string name) => (KeyCode)Enum.Parse(typeof(KeyCode), name, true);
+    static KeyCode Key(string name) => (KeyCode)Enum.Parse(typeof(KeyCode), name);
 
     static void Run(float seconds)
     {

@@ -61,6 +61,21 @@ public class OptionsTests
     }
 
     [Fact]
+    public void TheLevelsKeyDisplaysShowReboundJoystickKeysAsIcons()
+    {
+        var game = AtInputs();
+        game.Do("DownArrow", "DownArrow", "Space", "wait 0.1", "JoystickButton3");
+        game.Do("DownArrow", "DownArrow", "DownArrow", "Space", "wait 0.1", "JoystickButton2", "DownArrow", "DownArrow", "DownArrow", "DownArrow", "Space");
+        Assert.Equal(KeyCode.JoystickButton2, ApplicationManager.data.trigger1.Value);
+
+        game.Do("X", "Space", "wait 1");
+        string screen = Levels.FromWorldMap(game).Do("Space", "wait 0.1");
+        Assert.Contains("Canvas/Construction/Help/interact/Icon: image pad3", screen);
+        Assert.Contains("Canvas/Construction/Triggers/Trigger1/Icon: image pad2", screen);
+        Assert.Contains("Canvas/Construction/Triggers/Trigger2/Key: \"E\"", screen);
+    }
+
+    [Fact]
     public void SoundSwitchesFlipTheirSettingAndSaveAtOnce()
     {
         var game = new Session();

@@ -144,6 +144,17 @@ public class PlayTests
     }
 
     [Fact]
+    public void ARestartRemovesAHooksChain()
+    {
+        var game = Launch(0, 0, (3, 3, 3, 0, null));
+        game.Do("Z", "wait 0.3");
+        var links = Bullets.Single().GetComponent<DefaultBullet>().hookBlocList.ToList();
+        Assert.NotEmpty(links);
+        game.Do("Escape", "DownArrow", "Space");
+        Assert.All(links, link => Assert.True(link == null));
+    }
+
+    [Fact]
     public void TheGrenadeDetonatesOnContactAndItsExplosionGoes()
     {
         var game = Launch(0, 0, (3, 3, 4, 0, null));

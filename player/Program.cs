@@ -29,34 +29,36 @@ public class Player
     public string Command(string line)
     {
         string[] words = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-        if (words.Length == 0) return "";
-        bool timed = words[0] == "wait" || words[0] == "hold";
-        if (words[0] != "show" && (words.Length < (words[0] == "hold" ? 3 : timed ? 2 : 1) || (words[0] != "wait" && !Enum.IsDefined(typeof(KeyCode), words[timed ? 1 : 0]))))
-            return "unknown key or command: " + line + "\n";
-        switch (words[0])
+        switch (words.FirstOrDefault())
         {
-            case "show":
+            case null:
+                return "";
+            case "show" when words.Length == 1:
                 return Show();
-            case "wait":
+            case "wait" when words.Length == 2:
                 Run(Seconds(words[1]));
                 return "";
-            case "hold":
-                Engine.SetKey(Key(words[1]), true);
-                Run(Seconds(words[2]));
-                Engine.SetKey(Key(words[1]), false);
-                Run(Engine.Step);
+            case "hold" when words.Length == 3 && Enum.IsDefined(typeof(KeyCode), words[1]):
+                Press(words[1], Seconds(words[2]));
                 return "";
-            default:
-                Engine.SetKey(Key(words[0]), true);
-                Run(Engine.Step);
-                Engine.SetKey(Key(words[0]), false);
-                Run(Engine.Step);
+            case string key when words.Length == 1 && Enum.IsDefined(typeof(KeyCode), key):
+                Press(key, Engine.Step);
                 return "";
         }
+        return "unknown key or command: " + line + "\n";
+    }
+
+    /// <summary>Holds the key down while frames run for that long, then releases it for one frame.</summary>
+    static void Press(string name, float seconds)
+    {
+        var key = (KeyCode)Enum.Parse(typeof(KeyCode), name);
+        Engine.SetKey(key, true);
+        Run(seconds);
+        Engine.SetKey(key, false);
+        Run(Engine.Step);
     }
 
     static float Seconds(string text) => float.Parse(text, CultureInfo.InvariantCulture);
-    static KeyCode Key(string name) => (KeyCode)Enum.Parse(typeof(KeyCode), name);
 
     static void Run(float seconds)
     {

@@ -4,26 +4,12 @@ using Xunit;
 
 public class LevelEndTests
 {
-    static Session Launch(int world, int level, params (int x, int y, int gun, int turns)[] blocs)
-    {
-        var game = Levels.AtGrid(world, level);
-        int turns = 0;
-        foreach (var bloc in blocs)
-        {
-            Levels.Pick(game, bloc.gun < 0 ? 0 : 1, System.Math.Max(bloc.gun, 0));
-            for (; turns % 4 != bloc.turns; turns++) game.Do("C");
-            Levels.PlaceAt(game, bloc.x, bloc.y);
-        }
-        game.Do("Return", "wait 0.1", "Space", "wait 0.6");
-        return game;
-    }
-
     static Transform Core => GameManager.GUN.transform.GetChild(0);
 
     [Fact]
     public void ReachingTheFinishLineWinsAndTheNextLevelOpens()
     {
-        var game = Launch(0, 0, (3, 3, -1, 0));
+        var game = Levels.Launch(0, 0, (3, 3, -1, 0, null));
         string screen = game.Do("wait 2");
         Assert.Equal(GameManager.GameState.WON, GameManager.currentGameState);
         Assert.Contains("Canvas/LevelCleared/Buttons/Continue/Highlight", screen);
@@ -41,7 +27,7 @@ public class LevelEndTests
     [Fact]
     public void DestroyingEveryTargetWinsAndEachCountsOnce()
     {
-        var game = Launch(0, 1, (3, 1, 1, 2));
+        var game = Levels.Launch(0, 1, (3, 1, 1, 2, null));
         int destroyed = 0;
         Target.OnTargetDestroyed += () => destroyed++;
         Engine.SetKey(KeyCode.Z, true);
@@ -59,7 +45,7 @@ public class LevelEndTests
     [Fact]
     public void ClearingTheLastWorldForTheFirstTimeShowsTheEndCredits()
     {
-        var game = Launch(1, 0, (3, 3, -1, 0));
+        var game = Levels.Launch(1, 0, (3, 3, -1, 0, null));
         ApplicationManager.data.worldsSaves[0].levelList.ForEach(level => level.mainMission = true);
         ApplicationManager.data.worldsSaves[1].levelList[1].mainMission = true;
         game.Do("wait 2.5");
@@ -80,7 +66,7 @@ public class LevelEndTests
     [Fact]
     public void PauseStopsTimeAndItsMenuResumesRestartsOrLeaves()
     {
-        var game = Launch(0, 0, (3, 3, 0, 0));
+        var game = Levels.Launch(0, 0, (3, 3, 0, 0, null));
         string screen = game.Do("Escape");
         Assert.Equal(0, Time.timeScale);
         Assert.Contains("Canvas/Pause/Buttons/Resume/Highlight", screen);
@@ -117,7 +103,7 @@ public class LevelEndTests
     [Fact]
     public void TheSwitchTheDestructibleAndTheSignReactToTheMachine()
     {
-        var game = Launch(1, 0, (3, 3, 0, 0));
+        var game = Levels.Launch(1, 0, (3, 3, 0, 0, null));
         var door = Levels.Find<ObjectToActivate>().GetComponent<Animator>();
         var crate = Levels.Find<Destructible>();
         var health = typeof(Destructible).GetField("m_healthPoints", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);

@@ -66,12 +66,18 @@ public static class Levels
         game.Do("Space");
     }
 
-    /// <summary>A core with a down-firing plain gun under it, validated: the machine drops into the level.</summary>
-    public static Session Launched(int world = 0, int level = 0, bool challenge = false)
+    /// <summary>Builds on the grid and validates: each bloc is (x, y, gun index or -1 for a block, quarter turns, trigger key or null).</summary>
+    public static Session Launch(int world, int level, params (int x, int y, int gun, int turns, string key)[] blocs)
     {
-        var game = AtGrid(world, level, challenge);
-        Pick(game, 1, 0);
-        PlaceAt(game, 3, 3);
+        var game = AtGrid(world, level);
+        int turns = 0;
+        foreach (var bloc in blocs)
+        {
+            Pick(game, bloc.gun < 0 ? 0 : 1, System.Math.Max(bloc.gun, 0));
+            for (; turns % 4 != bloc.turns; turns++) game.Do("C");
+            PlaceAt(game, bloc.x, bloc.y);
+            if (bloc.key != null) game.Do(bloc.key);
+        }
         game.Do("Return", "wait 0.1", "Space", "wait 0.6");
         Assert.Equal(GameManager.GameState.PLAY, GameManager.currentGameState);
         return game;

@@ -5,24 +5,6 @@ using Xunit;
 
 public class PlayTests
 {
-    /// <summary>Builds on the grid: each bloc is (x, y, gun index or -1 for a block, quarter turns, trigger key or null).</summary>
-    static Session Launch(int world, int level, params (int x, int y, int gun, int turns, string key)[] blocs)
-    {
-        var game = Levels.AtGrid(world, level);
-        int turns = 0;
-        foreach (var bloc in blocs)
-        {
-            if (bloc.gun >= 0) Levels.Pick(game, 1, bloc.gun);
-            else Levels.Pick(game, 0, 0);
-            for (; turns % 4 != bloc.turns; turns++) game.Do("C");
-            Levels.PlaceAt(game, bloc.x, bloc.y);
-            if (bloc.key != null) game.Do(bloc.key);
-        }
-        game.Do("Return", "wait 0.1", "Space", "wait 0.6");
-        Assert.Equal(GameManager.GameState.PLAY, GameManager.currentGameState);
-        return game;
-    }
-
     static GameObject[] Bullets => GameObject.FindGameObjectsWithTag("Bullet");
     static GunBloc Gun(int index) => GameManager.GUN.GetComponentsInChildren<GunBloc>()[index];
     static T Field<T>(object target, string name) =>
@@ -52,7 +34,7 @@ public class PlayTests
     public void ATriggerKeyFiresTheGunsAssignedToItOrToAll()
     {
         // Two guns firing up, so the targets below stay: one on "All", one on E.
-        var game = Launch(1, 1, (3, 1, 0, 2, null), (2, 2, 0, 2, "E"));
+        var game = Levels.Launch(1, 1, (3, 1, 0, 2, null), (2, 2, 0, 2, "E"));
         Vector3 velocity = GameManager.GUN.transform.GetChild(0).GetComponent<Rigidbody>().velocity;
         game.Do("Z");
         Assert.Single(Bullets);
@@ -69,7 +51,7 @@ public class PlayTests
     [Fact]
     public void HeatTurnsHotThenOverheatsStopsTheGunsAndCoolsDown()
     {
-        var game = Launch(1, 1, (3, 1, 0, 2, null));
+        var game = Levels.Launch(1, 1, (3, 1, 0, 2, null));
         Assert.Contains("HeatState: \"Hot\"", game.Do("hold Z 0.45"));
         game.Do("hold Z 0.4");
         Assert.True(GameManager.overHeat);
@@ -90,7 +72,7 @@ public class PlayTests
     [Fact]
     public void TheGatlingLoopsItsSoundWhileHeld()
     {
-        var game = Launch(1, 1, (3, 1, 1, 2, null));
+        var game = Levels.Launch(1, 1, (3, 1, 1, 2, null));
         Engine.SetKey(KeyCode.Z, true);
         Assert.Contains("sound GatlingShot volume 0.1", game.Do("wait 0.1"));
         Assert.Contains("sound GatlingShot volume 0.1", game.Do("wait 1"));
@@ -102,7 +84,7 @@ public class PlayTests
     [Fact]
     public void TheLaserSizesItsBeamToTheWallAndWearsDownWhatItStaysIn()
     {
-        var game = Launch(0, 0, (3, 3, 2, 0, null));
+        var game = Levels.Launch(0, 0, (3, 3, 2, 0, null));
         Engine.SetKey(KeyCode.Z, true);
         game.Do("wait 0.1");
         var laser = Gun(0);
@@ -112,7 +94,7 @@ public class PlayTests
         Assert.Equal((origin.y + 5.5f) / 2, beam.localScale.y, 1);
         Engine.SetKey(KeyCode.Z, false);
 
-        game = Launch(1, 0, (3, 3, 2, 0, null));
+        game = Levels.Launch(1, 0, (3, 3, 2, 0, null));
         var crate = Levels.Find<Destructible>();
         Engine.SetKey(KeyCode.Z, true);
         game.Do("wait 0.5");
@@ -124,7 +106,7 @@ public class PlayTests
     [Fact]
     public void TheHookLatchesBuildsItsChainAndLetsGoOnTheNextPressOrOnOverheat()
     {
-        var game = Launch(0, 0, (3, 3, 3, 0, null));
+        var game = Levels.Launch(0, 0, (3, 3, 3, 0, null));
         game.Do("Z", "wait 0.3");
         var hook = Bullets.Single().GetComponent<DefaultBullet>();
         Assert.True(hook.hookBlocList.Count >= 3);
@@ -135,7 +117,7 @@ public class PlayTests
         Assert.Empty(Bullets);
         Assert.All(links, link => Assert.True(link == null));
 
-        game = Launch(0, 0, (3, 3, 3, 0, "Z"), (2, 3, 0, 0, "E"));
+        game = Levels.Launch(0, 0, (3, 3, 3, 0, "Z"), (2, 3, 0, 0, "E"));
         game.Do("Z", "wait 0.3");
         Assert.True(Bullets.Single().GetComponent<DefaultBullet>().hookBlocList.Count >= 3);
         game.Do("hold E 1.2");
@@ -146,7 +128,7 @@ public class PlayTests
     [Fact]
     public void ARestartRemovesAHooksChain()
     {
-        var game = Launch(0, 0, (3, 3, 3, 0, null));
+        var game = Levels.Launch(0, 0, (3, 3, 3, 0, null));
         game.Do("Z", "wait 0.3");
         var links = Bullets.Single().GetComponent<DefaultBullet>().hookBlocList.ToList();
         Assert.NotEmpty(links);
@@ -157,7 +139,7 @@ public class PlayTests
     [Fact]
     public void TheGrenadeDetonatesOnContactAndItsExplosionGoes()
     {
-        var game = Launch(0, 0, (3, 3, 4, 0, null));
+        var game = Levels.Launch(0, 0, (3, 3, 4, 0, null));
         game.Do("Z", "wait 0.25");
         Assert.Empty(Bullets);
         Assert.Contains(Engine.Roots, r => r.name == "Explosion(Clone)");

@@ -50,7 +50,6 @@ namespace UnityEngine
             startTime = Time.unscaledTime;
         }
 
-        public void Stop() => playing = false;
         public bool isPlaying => playing && clip != null && (loop || Time.unscaledTime - startTime < clip.length);
     }
 
@@ -60,7 +59,6 @@ namespace UnityEngine
     {
         readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
         public void SetColor(string name, Color value) => colors[name] = value;
-        public Color GetColor(string name) => colors.TryGetValue(name, out var value) ? value : Color.white;
     }
 
     public class Renderer : Component

@@ -270,7 +270,6 @@ namespace UnityEngine
     public class Behaviour : Component
     {
         [NonSerialized] internal bool enabledField = true;
-        public bool isActiveAndEnabled => enabledField && gameObject.activeInHierarchy;
 
         public bool enabled
         {

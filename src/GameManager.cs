@@ -125,11 +125,11 @@ public class GameManager : MonoBehaviour
 	{
 		if (ApplicationManager.assets.worldList[ApplicationManager.data.lastSelectedWorld].music == 0)
 		{
-			SoundManager.PlayMusic("GameMusic", ApplicationManager.assets.levelMusics1, 0.08f, 0);
+			SoundManager.PlayMusic("GameMusic" + ApplicationManager.data.lastSelectedWorld, ApplicationManager.assets.levelMusics1, 0.08f, 0);
 		}
 		else
 		{
-			SoundManager.PlayMusic("GameMusic", ApplicationManager.assets.levelMusics2, 0.08f, 0);
+			SoundManager.PlayMusic("GameMusic" + ApplicationManager.data.lastSelectedWorld, ApplicationManager.assets.levelMusics2, 0.08f, 0);
 		}
 	}
 
@@ -397,7 +397,7 @@ public class GameManager : MonoBehaviour
 	void LaunchNewGUN ()
 	{
 		m_buildMenu.SetActive(false);
-		SoundManager.SwitchMusicState("GameMusic");
+		SoundManager.SwitchMusicState("GameMusic" + ApplicationManager.data.lastSelectedWorld);
 		mainCamera.enabled = true;
 		GUN = Instantiate(savedGUN, savedGUN.transform.position, Quaternion.identity);
 		GUN.SetActive(true);

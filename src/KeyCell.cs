@@ -57,22 +57,16 @@ public class KeyCell : MonoBehaviour
 
     /// <summary>
     /// The last character of a joystick key name is used as the icon index, so only indices 0–9 can
-    /// be shown; names ending in a letter make int.Parse throw.
+    /// be shown; names ending in a letter make int.Parse throw. A key with no icon shows its name.
     /// </summary>
     private void UpdateKeyVisual()
     {
-        if(inputKey.ToString().Contains("Joystick"))
+        if (ApplicationManager.InputIconExists(inputKey.ToString()))
         {
-            string reco = inputKey.ToString()[inputKey.ToString().Length-1].ToString();
-            // When there is no icon at that index, nothing is toggled and the previous visuals
-            // stay.
-            if (int.Parse(reco) < ApplicationManager.assets.keysIcons.Length)
-            {
-                m_padIcon.sprite = ApplicationManager.assets.keysIcons[int.Parse(reco)];
-                m_padIcon.gameObject.SetActive(true);
-                m_firstInputKey.gameObject.SetActive(false);
-                m_whiteSquare.gameObject.SetActive(false);
-            }
+            m_padIcon.sprite = ApplicationManager.ShowInputIcon(inputKey.ToString());
+            m_padIcon.gameObject.SetActive(true);
+            m_firstInputKey.gameObject.SetActive(false);
+            m_whiteSquare.gameObject.SetActive(false);
         }
         else
         {

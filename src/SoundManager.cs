@@ -71,8 +71,8 @@ public class SoundManager : MonoBehaviour
             // source per name.
             if (m_clipsToPlayDictionary.ContainsKey(name))
             {
-                // Only a fading terminator is kept in killSoundCoroutines, so only that kind is
-                // stopped here; the others exit on their own once the name is removed.
+                // Fading terminators and StopSound's are kept in killSoundCoroutines and stopped
+                // here; the others exit on their own once the name is removed.
                 if (new List<string>(instance.killSoundCoroutines.Keys).Contains(name))
                 {
                     instance.StopCoroutine(instance.killSoundCoroutines[name]);
@@ -282,7 +282,8 @@ public class SoundManager : MonoBehaviour
             }
             else
             {
-                instance.StartCoroutine(instance.TerminateSingleSound(name, fadeOut));
+                instance.killSoundCoroutines[name] = instance.TerminateSingleSound(name, fadeOut);
+                instance.StartCoroutine(instance.killSoundCoroutines[name]);
             }
         }
     }

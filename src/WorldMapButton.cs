@@ -11,9 +11,8 @@ public class WorldMapButton : MonoBehaviour
         // The sibling index picks the world entry, so the child order must match worldList.
         index = transform.GetSiblingIndex();
 
-        // A new icon is instantiated on every enable, so toggling the button adds another icon
-        // each time.
-        Instantiate(ApplicationManager.assets.worldList[index].worldMapIcon, m_iconSlot.transform);
+        if (m_iconSlot.transform.childCount == 0)
+            Instantiate(ApplicationManager.assets.worldList[index].worldMapIcon, m_iconSlot.transform);
     }
 
     public void SendIndex()

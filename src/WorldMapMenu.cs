@@ -18,6 +18,7 @@ public class WorldMapMenu : BaseMenu
         WorldMapButton.indexOfClicked += WorldClicked;
         LevelMapButton.indexOfClicked += LevelClicked;
         ShowMode();
+        SoundManager.PlayMusic("MenuMusic", ApplicationManager.assets.menuMusics, 0.1f);
 
         base.Start();
     }

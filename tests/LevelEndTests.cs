@@ -15,8 +15,13 @@ public class LevelEndTests
         Assert.Contains("Canvas/LevelCleared/Buttons/Continue/Highlight", screen);
         Assert.DoesNotContain("InGameUI", screen);
 
-        game.Do("Space", "wait 1");
+        screen = game.Do("Space", "wait 1");
         Assert.Equal("WorldMap", game.Scene);
+        Assert.Contains("Sounds: sound menuMusic volume 0.1\n", screen);
+        Assert.DoesNotContain("levelMusic1 volume 0.08", screen);
+        screen = Levels.FromWorldMap(game, 1, 0).Do();
+        Assert.Contains("Sounds: sound levelMusic2 volume 0.08", screen);
+        Assert.DoesNotContain("levelMusic1 volume 0.08", screen);
         game.Restart();
         Assert.True(ApplicationManager.data.worldsSaves[0].levelList[0].mainMission);
         Assert.False(ApplicationManager.data.worldsSaves[0].levelList[0].secondaryMission);

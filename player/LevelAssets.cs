@@ -65,9 +65,11 @@ public static partial class Scenes
         {
             Add<MeshRenderer>("Head", bullet.transform);
             var link = Obj("ChainLink");
-            link.AddComponent<Rigidbody>().useGravity = false;
+            var linkBody = link.AddComponent<Rigidbody>();
+            linkBody.useGravity = false;
+            linkBody.mass = 0.1f;
             link.AddComponent<MeshRenderer>();
-            Set(script, "m_hookBloc", link.GetComponent<Rigidbody>());
+            Set(script, "m_hookBloc", linkBody);
         }
         return bullet;
     }

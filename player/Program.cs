@@ -66,13 +66,15 @@ public class Player
             Engine.Frame();
     }
 
-    /// <summary>The scene's name, then each active text, image, animator and playing sound, by object path.</summary>
+    /// <summary>The scene's name, then each active text, image, animator, playing sound, camera and moving body, by object path.</summary>
     public static string Show()
     {
         var screen = new StringBuilder("scene " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name + "\n");
         foreach (var root in Engine.Roots) Describe(root.transform, root.name, screen);
         return screen.ToString();
     }
+
+    static string Number(float value) => value.ToString("0.##", CultureInfo.InvariantCulture);
 
     static void Describe(Transform t, string path, StringBuilder screen)
     {
@@ -87,6 +89,8 @@ public class Player
                 screen.Append(path + ": animator" + string.Concat(animator.bools.Where(b => b.Value).Select(b => " " + b.Key)) + (animator.lastTrigger == null ? "" : " trigger " + animator.lastTrigger) + "\n");
             else if (c is AudioSource source && source.isPlaying)
                 screen.Append(path + ": sound " + source.clip.name + " volume " + source.volume.ToString("0.###", CultureInfo.InvariantCulture) + (source.mute ? " muted" : "") + "\n");
+            else if (c is Camera camera && camera.enabled || c is Rigidbody body && !body.isKinematic)
+                screen.Append(path + ": " + (c is Camera ? "camera" : "body") + " at " + Number(c.transform.position.x) + ", " + Number(c.transform.position.y) + "\n");
         }
         // Siblings of the same name (clones) are told apart by their index.
         foreach (Transform child in t)

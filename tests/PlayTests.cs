@@ -112,6 +112,12 @@ public class PlayTests
         Assert.True(hook.hookBlocList.Count >= 3);
         Assert.All(hook.hookBlocList, link => Assert.Equal(20, link.gameObject.layer));
         var links = hook.hookBlocList.ToList();
+        // The end link, fixed on the wall, sits one link's spacing short of the hook.
+        var end = links.Last().transform.position;
+        float length = (links.Count - 1) * Vector3.Distance(hook.transform.position, end);
+        game.Do("wait 2");
+        Assert.Equal(GameManager.GameState.PLAY, GameManager.currentGameState);
+        Assert.InRange(Vector3.Distance(Gun(0).transform.position, end), length - 0.1f, length + 0.05f);
 
         game.Do("Z", "wait 0.1");
         Assert.Empty(Bullets);

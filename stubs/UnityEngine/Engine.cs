@@ -340,7 +340,12 @@ namespace UnityEngine
             }
         }
 
-        public static void Quit() => Engine.quitRequested = true;
+        public static void Quit()
+        {
+            foreach (var mb in Engine.objects.Where(g => !g.isAsset && g.activeInHierarchy).SelectMany(g => g.GetComponents<MonoBehaviour>()).ToList())
+                Engine.Send(mb, "OnApplicationQuit");
+            Engine.quitRequested = true;
+        }
         public static void OpenURL(string url) => Console.WriteLine("OpenURL " + url);
     }
 

@@ -40,7 +40,9 @@ namespace UnityEngine
     {
         public AudioClip clip;
         public bool loop, mute;
-        public float volume = 1f, pitch = 1f;
+        public float pitch = 1f;
+        [SerializeField] float m_volume = 1f;
+        public float volume { get => m_volume; set => m_volume = Mathf.Clamp01(value); }
         [NonSerialized] bool playing;
         [NonSerialized] float startTime;
 

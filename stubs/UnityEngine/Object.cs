@@ -61,6 +61,7 @@ namespace UnityEngine
 
         static T Clone<T>(T original, Transform parent, Vector3? position, Quaternion? rotation) where T : Object
         {
+            if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
             GameObject source = original as GameObject ?? ((Component)(Object)original).gameObject;
             var map = new Dictionary<Object, Object>();
             GameObject copy = Cloner.CopyHierarchy(source, map);

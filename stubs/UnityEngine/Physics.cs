@@ -1,6 +1,7 @@
 // Stand-in for Unity's physics, plain by design: rigidbodies with gravity and impulses, bodies
-// joined by FixedJoints moving as one, box colliders that only raise trigger messages, and
-// raycasts against those boxes. ConfigurableJoint is data only. Not Unity code.
+// joined by FixedJoints moving as one, Limited ConfigurableJoints that keep a body within the
+// distance it had from its connected body when the joint was made, box colliders that only raise
+// trigger messages, and raycasts against those boxes. Not Unity code.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -44,6 +45,7 @@ namespace UnityEngine
         public JointProjectionMode projectionMode;
         public float projectionDistance;
         public bool configuredInWorldSpace;
+        [NonSerialized] internal float limit = -1;
     }
 
     public class Collider : Behaviour
@@ -106,7 +108,13 @@ namespace UnityEngine
                     if (joint.connectedBody != null && group.ContainsKey(joint.connectedBody))
                         group[find(body)] = find(joint.connectedBody);
 
-            foreach (var members in bodies.GroupBy(find))
+            var groups = bodies.GroupBy(find).ToDictionary(g => g.Key, g => g.ToList());
+            var joints = bodies.SelectMany(b => b.GetComponents<ConfigurableJoint>().Select(j => (body: b, joint: j)))
+                .Where(p => p.joint.xMotion == ConfigurableJointMotion.Limited && p.joint.connectedBody != null && group.ContainsKey(p.joint.connectedBody)).ToList();
+            foreach (var (body, joint) in joints)
+                if (joint.limit < 0) joint.limit = Vector3.Distance(body.transform.position, joint.connectedBody.transform.position);
+
+            foreach (var members in groups.Values)
             {
                 if (members.Any(b => b.isKinematic)) continue;
                 float mass = members.Sum(b => b.mass);
@@ -117,6 +125,29 @@ namespace UnityEngine
                     body.velocity = velocity;
                     body.transform.position += velocity * dt;
                 }
+            }
+
+            // The joints are projected in turn until each is within its limit: the free side (both,
+            // by mass, when both are free) moves back and loses its velocity away from the other.
+            for (int pass = 0; pass < 50; pass++)
+            {
+                bool moved = false;
+                foreach (var (body, joint) in joints)
+                {
+                    List<Rigidbody> own = groups[find(body)], other = groups[find(joint.connectedBody)];
+                    Vector3 offset = body.transform.position - joint.connectedBody.transform.position;
+                    float stretch = offset.magnitude - joint.limit;
+                    bool ownFree = !own.Any(b => b.isKinematic), otherFree = !other.Any(b => b.isKinematic);
+                    if (stretch < 1e-4f || own == other || !(ownFree || otherFree)) continue;
+                    float ownMass = own.Sum(b => b.mass), otherMass = other.Sum(b => b.mass);
+                    float share = !otherFree ? 1 : !ownFree ? 0 : otherMass / (ownMass + otherMass);
+                    Vector3 away = offset / offset.magnitude;
+                    float separating = Math.Max(0, Vector3.Dot(own[0].velocity - other[0].velocity, away));
+                    Move(own, -away * stretch * share, -away * separating * share);
+                    Move(other, away * stretch * (1 - share), away * separating * (1 - share));
+                    moved = true;
+                }
+                if (!moved) break;
             }
 
             var colliders = Live<Collider>().Where(c => c.enabled).ToList();
@@ -132,6 +163,15 @@ namespace UnityEngine
             foreach (var pair in now) Notify(pair, previous.Contains(pair) ? "OnTriggerStay" : "OnTriggerEnter");
             foreach (var pair in previous.Where(p => !now.Contains(p) && colliders.Contains(p.Item1) && colliders.Contains(p.Item2)))
                 Notify(pair, "OnTriggerExit");
+        }
+
+        static void Move(List<Rigidbody> members, Vector3 shift, Vector3 velocityChange)
+        {
+            foreach (var body in members)
+            {
+                body.transform.position += shift;
+                body.velocity += velocityChange;
+            }
         }
 
         static void Notify(Tuple<Collider, Collider> pair, string message)

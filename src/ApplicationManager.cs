@@ -155,7 +155,9 @@ public class ApplicationManager : MonoBehaviour
     public static void SavePreviousGUN(GameObject cluster, int cost)
     {
         // The copy is parented under the persistent manager so it survives scene changes, and it
-        // stays inactive as a template.
+        // stays inactive as a template. It replaces the copy of an earlier save.
+        if (previousGUN != null)
+            Destroy(previousGUN);
         previousGUN = Instantiate(cluster, instance.transform);
         previousGUNCost = cost;
         previousGUN.SetActive(false);
@@ -225,14 +227,14 @@ public class ApplicationManager : MonoBehaviour
     }
 
     /// <summary>
-    /// True only for joystick key names whose last character is a digit below the icon count. A
-    /// name ending in a letter throws instead of returning false.
+    /// True only for joystick key names whose number at the end is below the icon count. A name
+    /// ending in a letter throws instead of returning false.
     /// </summary>
     public static bool InputIconExists(string keyName)
     {
         if (keyName.Contains("Joystick"))
         {
-            string reco = keyName[keyName.Length - 1].ToString();
+            string reco = System.Text.RegularExpressions.Regex.Match(keyName, @"\d+$").Value;
             if(int.Parse(reco) < assets.keysIcons.Length)
             {
                 return true;
@@ -249,12 +251,12 @@ public class ApplicationManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Call only after InputIconExists has returned true; the same last-digit rule is applied with
+    /// Call only after InputIconExists has returned true; the same end-number rule is applied with
     /// no range check.
     /// </summary>
     public static Sprite ShowInputIcon(string keyName)
     {
-        string reco = keyName[keyName.Length - 1].ToString();
+        string reco = System.Text.RegularExpressions.Regex.Match(keyName, @"\d+$").Value;
         return assets.keysIcons[int.Parse(reco)];
     }
     #endregion

@@ -226,9 +226,9 @@ public class BaseMenu : MonoBehaviour
 			if (m_timeBeforeMovingCursor >= m_cursorMoveSpeed)
 			{
 				// Moves only on a full deflection. Pressing up (+1) lowers the index, so it moves
-				// toward the first child, and the index wraps at both ends.
+				// toward the first child, pressing right (+1) raises it, and the index wraps at both ends.
 				if (Mathf.Abs(Input.GetAxisRaw(movementAxisName)) == 1) {
-					m_menuIndex -= (int)Input.GetAxisRaw(movementAxisName);
+					m_menuIndex -= (currentMenu.menuAxis == Menu.axis.HORIZONTAL ? -1 : 1) * (int)Input.GetAxisRaw(movementAxisName);
 
 					if (m_menuIndex > currentMenu.buttonsContainer.childCount-1)
 					{
@@ -260,7 +260,7 @@ public class BaseMenu : MonoBehaviour
 			{
 				if (Mathf.Abs(Input.GetAxis(movementAxisName)) == 1)
 				{
-					m_menuIndex -= (int)Input.GetAxis(movementAxisName);
+					m_menuIndex -= (currentMenu.menuAxis == Menu.axis.HORIZONTAL ? -1 : 1) * (int)Input.GetAxis(movementAxisName);
 					if (m_menuIndex > currentMenu.buttonsContainer.childCount-1)
 					{
 						m_menuIndex = 0;

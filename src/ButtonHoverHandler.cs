@@ -6,6 +6,7 @@ using UnityEngine.EventSystems;
 /// Concrete subclass so a UnityEvent with an int argument can be serialized and set up in the
 /// Inspector.
 /// </summary>
+[System.Serializable]
 public class Hover : UnityEvent<int> { }
 
 public class ButtonHoverHandler : MonoBehaviour, IPointerEnterHandler

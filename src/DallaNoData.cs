@@ -169,13 +169,11 @@ public class DallaNoData : ScriptableObject
 
     public void SaveData()
     {
-        // Writes only when a setter has run since the last save or load; changing fields inside
-        // returned lists, dictionaries or key objects does not set the flag.
+        // Writes only when a setter has run since the last successful save or load; changing
+        // fields inside returned lists, dictionaries or key objects does not set the flag.
         if (dirty)
         {
-            SavedData.SaveData(m_savedData);
-
-            dirty = false;
+            dirty = !SavedData.SaveData(m_savedData);
         }
     }
 
@@ -265,21 +263,27 @@ public class DallaNoData : ScriptableObject
             return data;
         }
 
-        public static void SaveData(SavedData data)
+        /// <summary>
+        /// Returns false when the save failed, so the caller keeps its changes to save again.
+        /// </summary>
+        public static bool SaveData(SavedData data)
         {
             try
             {
                 BinaryFormatter bf = new BinaryFormatter();
                 // File.Create truncates the old save first; if serialization throws midway, the
                 // partial file stays and the next load deletes it.
-                FileStream file = File.Create(path);
-
-                bf.Serialize(file, data);
-                file.Close();
+                using (FileStream file = File.Create(path))
+                {
+                    bf.Serialize(file, data);
+                    file.Close();
+                }
+                return true;
             }
             catch (Exception e)
             {
                 Debug.LogError(e.Message);
+                return false;
             }
         }
 

@@ -143,15 +143,14 @@ public class DefaultBullet : MonoBehaviour
         Vector3 posGun = ownGun.transform.position;
         Vector3 posHook = transform.position;
 
-        // One link per unit of distance, clamped to 3..21; e.g. 7.8 units gives 7 links.
+        // One step per unit of distance, clamped to 3..21; e.g. 7.8 units gives 7 steps, so 8
+        // links from posGun to posHook.
         int nbBlocs = Mathf.Clamp((int)Vector3.Distance(posGun, posHook), 3, 21);
 
-        for (int i = 0; i < nbBlocs; i++)
+        for (int i = 0; i <= nbBlocs; i++)
         {
             Rigidbody hBloc = Instantiate(m_hookBloc);
 
-            // The loop stops at nbBlocs - 1, so the last link sits one step short of posHook
-            // rather than on it.
             if (i == 0) hBloc.transform.position = posGun;
             else if (i == nbBlocs) hBloc.transform.position = posHook;
             else hBloc.transform.position = Vector3.Lerp(posGun, posHook, (float)i / (float)nbBlocs);

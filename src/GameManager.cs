@@ -253,8 +253,9 @@ public class GameManager : MonoBehaviour
 		m_overHeatAnimation.SetActive(false);
 
         // This kills a cooldown that is still running. Without it, the coroutine would overwrite
-        // the gauge that was just reset.
+        // the gauge that was just reset. A pending StartPlay is cancelled too.
         StopAllCoroutines();
+        CancelInvoke("StartPlay");
 
 
         m_camera.enabled = false;
@@ -396,6 +397,8 @@ public class GameManager : MonoBehaviour
 
 	void LaunchNewGUN ()
 	{
+		if (GUN != null)
+			Destroy(GUN);
 		m_buildMenu.SetActive(false);
 		SoundManager.SwitchMusicState("GameMusic" + ApplicationManager.data.lastSelectedWorld);
 		mainCamera.enabled = true;

@@ -232,7 +232,7 @@ public class GunBloc : BlocBehaviour
                     {
                         // The gatling loop sound starts once, on the first shot of a burst, under
                         // a new id so it can be stopped on release.
-                        if(!m_isShooting && m_isGatling)
+                        if(!m_isShooting && m_isGatling && m_timeBeforeShoot >= m_rateOfFire)
                         {
                             m_soundID = Random.Range(0f, 999.99f);
 
@@ -265,7 +265,7 @@ public class GunBloc : BlocBehaviour
                 }
                 else if (Input.GetKey(ApplicationManager.data.inputListGame[trigger].Value) && !GameManager.overHeat)
                 {
-                    if (!m_isShooting && m_isGatling)
+                    if (!m_isShooting && m_isGatling && m_timeBeforeShoot >= m_rateOfFire)
                     {
                         m_soundID = Random.Range(0f, 999.99f);
 

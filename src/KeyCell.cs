@@ -56,8 +56,8 @@ public class KeyCell : MonoBehaviour
     }
 
     /// <summary>
-    /// The last character of a joystick key name is used as the icon index, so only indices 0–9 can
-    /// be shown; names ending in a letter make int.Parse throw. A key with no icon shows its name.
+    /// The number at the end of a joystick key name is used as the icon index; names ending in a
+    /// letter make int.Parse throw. A key with no icon shows its name.
     /// </summary>
     private void UpdateKeyVisual()
     {

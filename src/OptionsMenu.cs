@@ -56,6 +56,7 @@ public class OptionsMenu : BaseMenu
 
     public override void Update()
     {
+        bool wasListening = m_listenToKeyToBind;
         // While waiting for a key to bind, normal navigation is suspended so that key is captured
         // instead.
         if ((currentMenu == menuList[0]) || (currentMenu == menuList[2]))
@@ -76,8 +77,8 @@ public class OptionsMenu : BaseMenu
 
         }
 
-        // R resets all bindings at once, even while a cell is waiting for a new key.
-        if (Input.GetKeyDown(KeyCode.R) && currentMenu == menuList[1])
+        // R resets all bindings at once, unless a cell was waiting for a new key: then R is that key.
+        if (Input.GetKeyDown(KeyCode.R) && currentMenu == menuList[1] && !wasListening)
         {
             ResetKeys();
 

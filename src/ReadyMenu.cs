@@ -65,10 +65,11 @@ public class ReadyMenu : BaseMenu
 
     /// <summary>
     /// Hands the return to the construction script instead of running base navigation, then resets
-    /// the cursor.
+    /// the cursor. It waits until m_justSpawned has cleared.
     /// </summary>
     public override void BackToPreviousMenu()
     {
+        if (m_justSpawned) return;
         m_mainMenuScript.BackFromReadyMenu();
         m_menuIndex = 0;
    

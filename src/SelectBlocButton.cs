@@ -21,6 +21,8 @@ public class SelectBlocButton : MonoBehaviour
         // assets order.
         index = transform.GetSiblingIndex();
 
+        // A preview from an earlier enable is removed, so one stays in the slot.
+        foreach (Transform oldBloc in m_blocSlot) Destroy(oldBloc.gameObject);
         GameObject newBloc;
         if(isGun)
         {

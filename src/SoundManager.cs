@@ -33,8 +33,8 @@ public class SoundManager : MonoBehaviour
     #region internal/private
 
     /// <summary>
-    /// The dictionaries are static but the AudioSources live on the instance's container, so
-    /// entries outlive a destroyed manager and point at destroyed components.
+    /// The dictionaries are static but the AudioSources live on the instance's container, so a new
+    /// manager clears them in Awake.
     /// </summary>
     private static Dictionary<string, AudioSource> m_audioSourceDictionary = new Dictionary<string, AudioSource>();
     private static Dictionary<string, AudioClip[]> m_clipsToPlayDictionary = new Dictionary<string, AudioClip[]>();
@@ -53,6 +53,11 @@ public class SoundManager : MonoBehaviour
     private void Awake()
     {
         instance = this;
+        // The sources of an earlier manager went with it, so their entries go too.
+        m_audioSourceDictionary.Clear();
+        m_clipsToPlayDictionary.Clear();
+        m_musicsToPlayDictionary.Clear();
+        m_audioSourceMusicDictionary.Clear();
     }
 
     #endregion
@@ -71,8 +76,8 @@ public class SoundManager : MonoBehaviour
             // source per name.
             if (m_clipsToPlayDictionary.ContainsKey(name))
             {
-                // Fading terminators and StopSound's are kept in killSoundCoroutines and stopped
-                // here; the others exit on their own once the name is removed.
+                // Single-sound terminators and StopSound's are kept in killSoundCoroutines and
+                // stopped here, so none of them acts on the new sound.
                 if (new List<string>(instance.killSoundCoroutines.Keys).Contains(name))
                 {
                     instance.StopCoroutine(instance.killSoundCoroutines[name]);
@@ -94,12 +99,9 @@ public class SoundManager : MonoBehaviour
             if (audioClips.Length == 1 && !isLooping)
             {
                 IEnumerator terminateCoroutine = instance.TerminateSingleSound(name, fadeOut, fadeValue);
-                if (fadeOut)
-                {
-                    // The entry is never removed, so a later replay may stop a coroutine that has
-                    // already finished, which is harmless.
-                    instance.killSoundCoroutines[name] = terminateCoroutine;
-                }
+                // The entry is never removed, so a later replay may stop a coroutine that has
+                // already finished, which is harmless.
+                instance.killSoundCoroutines[name] = terminateCoroutine;
 
                 instance.StartCoroutine(terminateCoroutine);
             }

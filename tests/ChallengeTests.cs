@@ -37,7 +37,7 @@ public class ChallengeTests
         Assert.Contains(Guns + "[1]/Cross", game.Do());
         Assert.DoesNotContain(Guns + "[0]/Cross", game.Do());
         Assert.Same(ApplicationManager.assets.structureBlocs[0].bloc, Levels.Find<CheckpointConstruction>().m_selectedBloc);
-        game.Do("RightArrow", "Space", "wait 0.1");
+        game.Do("LeftArrow", "Space", "wait 0.1");
         Assert.Same(ApplicationManager.assets.gunBlocs[0].bloc, Levels.Find<CheckpointConstruction>().m_selectedBloc);
 
         game = Levels.AtGrid(0, 0, true);

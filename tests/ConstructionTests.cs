@@ -71,7 +71,7 @@ public class ConstructionTests
         Assert.Contains("Guns/Buttons/GunButton(Clone)[4]/BlocSlot/Grenade(Clone)", screen);
 
         Assert.Contains("BlocSelection/Cost: \"Gun / Cost :10\"", game.Do("DownArrow"));
-        Assert.Contains("BlocSelection/Cost: \"Gatling / Cost :15\"", game.Do("LeftArrow"));
+        Assert.Contains("BlocSelection/Cost: \"Gatling / Cost :15\"", game.Do("RightArrow"));
         Assert.Contains("BlocSelection/Cost: \"Bar / Cost :3\"", game.Do("UpArrow"));
         screen = game.Do("Space", "wait 0.1");
         Assert.DoesNotContain("BlocSelection", screen);

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -100,6 +101,8 @@ public class LevelEndTests
         Assert.True(GameManager.GUN == null);
         game.Do("Return", "wait 0.1", "Space", "wait 0.6");
         Assert.Equal(GameManager.GameState.PLAY, GameManager.currentGameState);
+        game.Do("Escape", "DownArrow", "DownArrow", "Space", "Return", "wait 0.1", "Space", "wait 0.6");
+        Assert.Single(ApplicationManager.previousGUN.transform.parent.Cast<Transform>(), t => t.name == "Blocs(Clone)");
 
         game.Do("Escape", "UpArrow", "Space", "wait 1");
         Assert.Equal("WorldMap", game.Scene);

@@ -55,8 +55,8 @@ public static class Levels
         game.Do("wait 0.1");
         var menu = Find<BlocSelectionMenu>();
         if ((menu.currentMenu == menu.menuList[1]) != (row == 1)) game.Do("DownArrow");
-        // Left moves on to the next bloc of a row.
-        for (int i = 0; i < index; i++) game.Do("LeftArrow");
+        // Right moves on to the next bloc of a row.
+        for (int i = 0; i < index; i++) game.Do("RightArrow");
         game.Do("Space", "wait 0.1");
     }
 

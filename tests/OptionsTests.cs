@@ -36,9 +36,9 @@ public class OptionsTests
     public void AKeyTakenFromAnotherActionUnbindsItAndBlocksTheSaveUntilReset()
     {
         var game = AtInputs();
-        string screen = game.Do("Space", "wait 0.1", "Z");
-        Assert.Contains(Cells + "MenuKeyCell(Clone)[0]/Key: \"Z\"", screen);
-        Assert.Contains(Cells + "GameKeyCell(Clone)[5]/Key: \"None\"", screen);
+        string screen = game.Do("Space", "wait 0.1", "R");
+        Assert.Contains(Cells + "MenuKeyCell(Clone)[0]/Key: \"R\"", screen);
+        Assert.Contains(Cells + "GameKeyCell(Clone)[7]/Key: \"None\"", screen);
 
         screen = game.Do("UpArrow", "Space");
         Assert.Contains("Canvas/Options/InputsWarning: animator trigger Show", screen);
@@ -47,7 +47,7 @@ public class OptionsTests
 
         screen = game.Do("R");
         Assert.Contains(Cells + "MenuKeyCell(Clone)[0]/Key: \"Space\"", screen);
-        Assert.Contains(Cells + "GameKeyCell(Clone)[5]/Key: \"Z\"", screen);
+        Assert.Contains(Cells + "GameKeyCell(Clone)[7]/Key: \"R\"", screen);
         Assert.Contains("Canvas/Options/Root", game.Do("Space"));
     }
 

@@ -23,6 +23,7 @@ public class PlayTests
         var core = GameManager.GUN.transform.GetChild(0);
         Assert.True(core.GetComponent<Rigidbody>().useGravity);
         Assert.True(core.position.y < -1);
+        Assert.Single(Engine.Roots, r => r.name == GameManager.GUN.name);
 
         game.Do("wait 0.5");
         var camera = Levels.Find<InGameCamera>().transform.position;
@@ -79,6 +80,15 @@ public class PlayTests
         Assert.True(Bullets.Length > 5);
         Engine.SetKey(KeyCode.Z, false);
         Assert.DoesNotContain("GatlingShot", game.Do("wait 1"));
+
+        // Pressed again before the next shot is due, it starts no sound until that shot.
+        Assert.DoesNotContain("GatlingShot", game.Do("hold Z 0.1", "Z", "wait 1"));
+
+        // A name played once, then replayed looping, keeps looping.
+        var sounds = Field<AudioClip[]>(Gun(0), "m_sounds");
+        SoundManager.PlaySound("replayed", sounds, false, 0.1f, false);
+        SoundManager.PlaySound("replayed", sounds, true, 0.1f, false);
+        Assert.Contains("sound GatlingShot volume 0.1", game.Do("wait 1"));
     }
 
     [Fact]
@@ -107,14 +117,16 @@ public class PlayTests
     public void TheHookLatchesBuildsItsChainAndLetsGoOnTheNextPressOrOnOverheat()
     {
         var game = Levels.Launch(0, 0, (3, 3, 3, 0, null));
-        game.Do("Z", "wait 0.3");
+        game.Do("Z");
         var hook = Bullets.Single().GetComponent<DefaultBullet>();
-        Assert.True(hook.hookBlocList.Count >= 3);
+        while (hook.hookBlocList.Count == 0) game.Do("wait 0.01");
+        Assert.True(hook.hookBlocList.Count >= 4);
         Assert.All(hook.hookBlocList, link => Assert.Equal(20, link.gameObject.layer));
         var links = hook.hookBlocList.ToList();
-        // The end link, fixed on the wall, sits one link's spacing short of the hook.
+        // The chain runs from the gun to the hook: its end link, fixed on the wall, sits on the hook.
         var end = links.Last().transform.position;
-        float length = (links.Count - 1) * Vector3.Distance(hook.transform.position, end);
+        Assert.True(Vector3.Distance(hook.transform.position, end) < 0.01f);
+        float length = Vector3.Distance(links[0].transform.position, end);
         game.Do("wait 2");
         Assert.Equal(GameManager.GameState.PLAY, GameManager.currentGameState);
         Assert.InRange(Vector3.Distance(Gun(0).transform.position, end), length - 0.1f, length + 0.05f);

@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -53,6 +54,7 @@ public class WorldMapTests
         Assert.Equal("WorldMap", game.Scene);
 
         Assert.Contains("Canvas/Worlds", game.Do("X"));
+        Assert.All(Engine.Roots.SelectMany(r => r.GetComponentsInChildren<WorldMapButton>()), b => Assert.Equal(1, b.transform.GetChild(0).childCount));
         Assert.DoesNotContain("Canvas/Levels", game.Do());
 
         game = WithSave(data => data.worldsSaves[0].levelList[0].mainMission = true);

@@ -138,6 +138,9 @@ namespace UnityEngine
         internal static void Invoke(MonoBehaviour owner, string method, float delay) =>
             invokes.Add(new Routine { owner = owner, method = method, resumeAt = Time.time + delay });
 
+        internal static void CancelInvoke(MonoBehaviour owner, string method) =>
+            invokes.RemoveAll(r => r.owner == owner && r.method == method);
+
         static void Resume(Routine routine)
         {
             bool more = false;

@@ -276,7 +276,6 @@ public class DallaNoData : ScriptableObject
                 using (FileStream file = File.Create(path))
                 {
                     bf.Serialize(file, data);
-                    file.Close();
                 }
                 return true;
             }

@@ -119,7 +119,7 @@ public class PlayTests
         var game = Levels.Launch(0, 0, (3, 3, 3, 0, null));
         game.Do("Z");
         var hook = Bullets.Single().GetComponent<DefaultBullet>();
-        while (hook.hookBlocList.Count == 0) game.Do("wait 0.01");
+        for (int i = 0; i < 60 && hook.hookBlocList.Count == 0; i++) game.Do("wait 0.01");
         Assert.True(hook.hookBlocList.Count >= 4);
         Assert.All(hook.hookBlocList, link => Assert.Equal(20, link.gameObject.layer));
         var links = hook.hookBlocList.ToList();

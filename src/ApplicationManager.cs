@@ -88,7 +88,7 @@ public class ApplicationManager : MonoBehaviour
         DontDestroyOnLoad(this.gameObject);
         SceneManager.sceneLoaded += OnSceneLoaded;
 
-        config.Inititialize();
+        config.Initialize();
         data.LoadData();
         // SetupKeys must run after LoadData, because the maps hold the loaded bindings.
         SetupKeys();
@@ -234,8 +234,8 @@ public class ApplicationManager : MonoBehaviour
     {
         if (keyName.Contains("Joystick"))
         {
-            string reco = System.Text.RegularExpressions.Regex.Match(keyName, @"\d+$").Value;
-            if(int.Parse(reco) < assets.keysIcons.Length)
+            string buttonNumber = System.Text.RegularExpressions.Regex.Match(keyName, @"\d+$").Value;
+            if(int.Parse(buttonNumber) < assets.keysIcons.Length)
             {
                 return true;
             }
@@ -256,8 +256,8 @@ public class ApplicationManager : MonoBehaviour
     /// </summary>
     public static Sprite ShowInputIcon(string keyName)
     {
-        string reco = System.Text.RegularExpressions.Regex.Match(keyName, @"\d+$").Value;
-        return assets.keysIcons[int.Parse(reco)];
+        string buttonNumber = System.Text.RegularExpressions.Regex.Match(keyName, @"\d+$").Value;
+        return assets.keysIcons[int.Parse(buttonNumber)];
     }
     #endregion
 }

@@ -478,25 +478,25 @@ public class CheckpointConstruction : BaseMenu
     /// </summary>
     string TriggerWasPressed()
     {
-        string theReturn = "ALL";
+        string pressedTrigger = "ALL";
         if (Input.GetKeyDown(ApplicationManager.data.inputListGame[m_triggersNames[0]].Value))
         {
-            theReturn = m_triggersNames[0];
+            pressedTrigger = m_triggersNames[0];
         }
         if (Input.GetKeyDown(ApplicationManager.data.inputListGame[m_triggersNames[1]].Value))
         {
-            theReturn = m_triggersNames[1];
+            pressedTrigger = m_triggersNames[1];
         }
         if (Input.GetKeyDown(ApplicationManager.data.inputListGame[m_triggersNames[2]].Value))
         {
-            theReturn = m_triggersNames[2];
+            pressedTrigger = m_triggersNames[2];
         }
         if (Input.GetKeyDown(ApplicationManager.data.inputListGame[m_triggersNames[3]].Value))
         {
 
-            theReturn = m_triggersNames[3];
+            pressedTrigger = m_triggersNames[3];
         }
-        return theReturn;
+        return pressedTrigger;
     }
     /// <summary>
     /// The layer is set on the object and on two levels of children only. Deeper descendants keep
@@ -510,9 +510,9 @@ public class CheckpointConstruction : BaseMenu
             child.gameObject.layer = layer;
             if (child.childCount > 0)
             {
-                foreach (Transform child2 in child.transform)
+                foreach (Transform grandchild in child.transform)
                 {
-                    child2.gameObject.layer = layer;
+                    grandchild.gameObject.layer = layer;
                 }
             }
         }
@@ -703,12 +703,12 @@ public class CheckpointConstruction : BaseMenu
     /// </summary>
     void BlocNumberCheckLoop(Dictionary<Vector2, GameObject> blocsArray, List<GameObject> checkedBlocs, GameObject blocToCheckJoints)
     {
-        foreach (FixedJoint bJoints in blocToCheckJoints.GetComponents<FixedJoint>())
+        foreach (FixedJoint joint in blocToCheckJoints.GetComponents<FixedJoint>())
         {
-            if (blocsArray.ContainsValue(bJoints.connectedBody.gameObject) && checkedBlocs.Contains(bJoints.connectedBody.gameObject) == false)
+            if (blocsArray.ContainsValue(joint.connectedBody.gameObject) && checkedBlocs.Contains(joint.connectedBody.gameObject) == false)
             {
-                checkedBlocs.Add(bJoints.connectedBody.gameObject);
-                BlocNumberCheckLoop(blocsArray, checkedBlocs, bJoints.connectedBody.gameObject);
+                checkedBlocs.Add(joint.connectedBody.gameObject);
+                BlocNumberCheckLoop(blocsArray, checkedBlocs, joint.connectedBody.gameObject);
             }
         }
     }
@@ -756,8 +756,8 @@ public class CheckpointConstruction : BaseMenu
     /// </summary>
     void RemoveBlocAndJoints(int x, int y)
     {
-        GameObject blocToJoint1 = gridBlocs[m_cursorCurrentCell];
-        Rigidbody rbToJoint = blocToJoint1.GetComponent<Rigidbody>();
+        GameObject blocToRemove = gridBlocs[m_cursorCurrentCell];
+        Rigidbody rbToJoint = blocToRemove.GetComponent<Rigidbody>();
         if (gridBlocs.ContainsKey(new Vector2(m_cursorCurrentCell.x + x, m_cursorCurrentCell.y + y)))
         {
             FixedJoint[] joints = gridBlocs[new Vector2(m_cursorCurrentCell.x + x, m_cursorCurrentCell.y + y)].GetComponents<FixedJoint>();

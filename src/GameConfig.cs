@@ -16,7 +16,7 @@ public class GameConfig : ScriptableObject
     /// Forces quality level 5 before applying the resolution; if the project defines fewer levels,
     /// Unity clamps the index to the highest one it has.
     /// </summary>
-    public void Inititialize()
+    public void Initialize()
     {
         QualitySettings.SetQualityLevel(5);
         

@@ -164,14 +164,14 @@ public class GunBloc : BlocBehaviour
         if (m_hookLaunched != null)
         {
             SoundManager.StopSound(m_soundID.ToString(), false);
-            List <Rigidbody> briChain = m_hookLaunched.GetComponent<DefaultBullet>().hookBlocList;
-            if (briChain != null && briChain.Count > 0)
+            List <Rigidbody> chain = m_hookLaunched.GetComponent<DefaultBullet>().hookBlocList;
+            if (chain != null && chain.Count > 0)
             {
-                for (var i = 0; i < briChain.Count; i++)
+                for (var i = 0; i < chain.Count; i++)
                 {
-                    if (briChain[i].gameObject != null)
+                    if (chain[i].gameObject != null)
                     {
-                        Destroy(briChain[i].gameObject);
+                        Destroy(chain[i].gameObject);
                     }
                 }
 

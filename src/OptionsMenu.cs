@@ -107,14 +107,14 @@ public class OptionsMenu : BaseMenu
         newInputListMenu = new Dictionary<string, KeyCode>();
         newInputListGame = new Dictionary<string, KeyCode>();
 
-        foreach (string str in ApplicationManager.data.inputListMenu.Keys)
+        foreach (string inputName in ApplicationManager.data.inputListMenu.Keys)
         {
-            newInputListMenu.Add(str, ApplicationManager.data.inputListMenu[str].Value);
+            newInputListMenu.Add(inputName, ApplicationManager.data.inputListMenu[inputName].Value);
         }
 
-        foreach (string bint in ApplicationManager.data.inputListGame.Keys)
+        foreach (string inputName in ApplicationManager.data.inputListGame.Keys)
         {
-            newInputListGame.Add(bint, ApplicationManager.data.inputListGame[bint].Value);
+            newInputListGame.Add(inputName, ApplicationManager.data.inputListGame[inputName].Value);
         }
 
         List<string> keysMenu = new List<string>(newInputListMenu.Keys);

@@ -685,10 +685,8 @@ public class CheckpointConstruction : BaseMenu
 
     bool CheckIfGUNisRight()
     {
-        // This is the same dictionary instance, not a copy. The walk only reads it.
-        Dictionary<Vector2, GameObject> blocsDictChecked = gridBlocs;
         List<GameObject> blocsNumberChecked = new List<GameObject>();
-        BlocNumberCheckLoop(blocsDictChecked, blocsNumberChecked, core);
+        BlocNumberCheckLoop(gridBlocs, blocsNumberChecked, core);
         // Every placed bloc, the core included, must be reachable through joints from the core for
         // the counts to match.
         if (blocsNumberChecked.Count == gridBlocs.Count)
@@ -733,15 +731,11 @@ public class CheckpointConstruction : BaseMenu
                 // Joints are added in pairs, one on each bloc pointing at the other. The
                 // connectivity walk can then go both ways, and removal can find the neighbour's
                 // joint by its connectedBody.
-                FixedJoint nearBloc = blocToBeConnected.AddComponent<FixedJoint>();
-                nearBloc.connectedBody = rbToJoint;
+                FixedJoint otherJoint = blocToBeConnected.AddComponent<FixedJoint>();
+                otherJoint.connectedBody = rbToJoint;
 
-                FixedJoint joint = blocToJoint.AddComponent<FixedJoint>();
-                joint.connectedBody = (blocToBeConnected.GetComponent<Rigidbody>());
-
-                // The last FixedJoint on each bloc is the one just added above.
-                FixedJoint otherJoint = blocToBeConnected.GetComponents<FixedJoint>()[blocToBeConnected.GetComponents<FixedJoint>().Length - 1];
-                FixedJoint jointUsed = blocToJoint.GetComponents<FixedJoint>()[blocToJoint.GetComponents<FixedJoint>().Length - 1];
+                FixedJoint jointUsed = blocToJoint.AddComponent<FixedJoint>();
+                jointUsed.connectedBody = blocToBeConnected.GetComponent<Rigidbody>();
 
                 jointUsed.breakForce = jointUsed.breakTorque = otherJoint.breakForce = otherJoint.breakTorque = 6000000f;
                 jointUsed.enableCollision = otherJoint.enableCollision = true;

@@ -153,7 +153,7 @@ public class DefaultBullet : MonoBehaviour
 
             if (i == 0) hBloc.transform.position = posGun;
             else if (i == nbBlocs) hBloc.transform.position = posHook;
-            else hBloc.transform.position = Vector3.Lerp(posGun, posHook, (float)i / (float)nbBlocs);
+            else hBloc.transform.position = Vector3.Lerp(posGun, posHook, (float)i / nbBlocs);
 
             hBloc.transform.localScale = Vector3.one * 0.3f;
             hBloc.centerOfMass = Vector3.zero;

@@ -28,25 +28,9 @@ public class InGameCamera : MonoBehaviour
   
     void LateUpdate()
     {
-
-        Vector3 exploreOffset;
-
         if (exploreMode)
         {
-            exploreOffset = Vector3.zero;
-
-            // exploreOffset only holds input past a 0.8 dead zone; the position itself moves at 30
-            // units per second per full stick deflection.
-            if(Mathf.Abs(Input.GetAxis("Horizontal")) > 0.8f)
-            {
-                exploreOffset.x = Input.GetAxis("Horizontal");
-            }
-
-            if (Mathf.Abs(Input.GetAxis("Vertical")) > 0.8f)
-            {
-                exploreOffset.y = Input.GetAxis("Vertical");
-            }
-
+            // The position moves at 30 units per second per full stick deflection.
             posToFollow += new Vector3(-Input.GetAxis("Horizontal"), Input.GetAxis("Vertical"), 0f) * Time.deltaTime * 30f;
         }
         else if(GameManager.currentRoom != null && GameManager.currentRoom.centerCamera)
@@ -61,7 +45,6 @@ public class InGameCamera : MonoBehaviour
             Vector3 roomCenter = GameManager.currentRoom.roomCenter;
 
             Vector3 newPos = new Vector3(posToFollow.x + m_offset.x, posToFollow.y + m_offset.y, m_offset.z);
-            Quaternion dir = Quaternion.LookRotation((posToFollow - transform.position), Vector3.up);
 
 
             // In follow rooms the target is clamped to the room extents: ±3.5 × size on X, -3 to
@@ -89,7 +72,6 @@ public class InGameCamera : MonoBehaviour
         else
         {
             Vector3 newPos = new Vector3(posToFollow.x + m_offset.x, posToFollow.y + m_offset.y, m_offset.z);
-            Quaternion dir = Quaternion.LookRotation((posToFollow - transform.position), Vector3.up);
             
             transform.position = Vector3.Lerp(transform.position, newPos, m_followSpeed * Time.deltaTime);
         }

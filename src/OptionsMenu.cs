@@ -320,13 +320,8 @@ public class OptionsMenu : BaseMenu
                 if (!kcode.ToString().Contains("Mouse") && (!kcode.ToString().Contains("Arrow")))
                     if (Input.GetKeyDown(kcode))
                     {
-                        List<string> newKeysGame = new List<string>();
-                        List<string> newKeysMenu = new List<string>();
-                        Dictionary<string, KeyCode> newDictionary = new Dictionary<string, KeyCode>();
-                        List<KeyCell> allKeyCell = new List<KeyCell>();
-
-                        newKeysMenu = new List<string>(newInputListMenu.Keys);
-                        newKeysGame = new List<string>(newInputListGame.Keys);
+                        List<string> newKeysMenu = new List<string>(newInputListMenu.Keys);
+                        List<string> newKeysGame = new List<string>(newInputListGame.Keys);
                         
                         // A key may be used only once across both sets, so every action holding
                         // the pressed key is first unbound to None.
